@@ -15,5 +15,17 @@ namespace DeviceViewToolbarsPanel.Tests
                 Assert.False(toolStrip.Visible);
             }
         }
+
+        [Fact]
+        public void AbsoluteBinPathConnectsTheFirstFunctionsManagerAndReadsIconsUnderIt()
+        {
+            using (Host host = new Host("A"))
+            {
+                ToolStripButton run = host.Button("Run");
+                Assert.NotNull(run.Image);
+                run.PerformClick();
+                Assert.Equal(new[] { "A.Run" }, host.FunctionsManager.ExecutedFunctions);
+            }
+        }
     }
 }

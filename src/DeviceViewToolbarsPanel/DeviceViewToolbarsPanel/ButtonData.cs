@@ -449,7 +449,7 @@ namespace DeviceViewToolbarsPanel
             {
                 // ------------------------------------ //
                 case ICON_PATH:
-                    buttonProperties.iconPath = abstoluteBinPath + "\\" + newValue.ToString();
+                    buttonProperties.iconPath = Path.Combine(abstoluteBinPath, newValue.ToString());
                     break;
                 // ------------------------------------ //
                 case STATE:
