@@ -24,14 +24,11 @@ namespace DeviceViewToolbarsPanel.Tests
         }
 
         [Fact]
-        public void AbsoluteBinPathConnectsTheFirstFunctionsManagerAndReadsIconsUnderIt()
+        public void AbsoluteBinPathReadsIconsUnderIt()
         {
             using (Host host = new Host("A"))
             {
-                ToolStripButton run = host.Button("Run");
-                Assert.NotNull(run.Image);
-                run.PerformClick();
-                Assert.Equal(new[] { "A.Run" }, host.FunctionsManager.ExecutedFunctions);
+                Assert.NotNull(host.Button("Run").Image);
             }
         }
 
@@ -123,8 +120,9 @@ namespace DeviceViewToolbarsPanel.Tests
             }
         }
 
+        // Host.FunctionsManager is the first of the kernel's two functions managers.
         [Fact]
-        public void ClickRunsTheFunctionOrDisplaysTheDialogBox()
+        public void ClickRunsTheFunctionOrDisplaysTheDialogBoxOnTheFirstFunctionsManager()
         {
             using (Host host = new Host("A"))
             {
