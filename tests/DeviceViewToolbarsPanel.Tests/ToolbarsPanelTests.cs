@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
@@ -61,9 +62,13 @@ namespace DeviceViewToolbarsPanel.Tests
         {
             using (Host host = new Host("A", "B"))
             {
+                ToolStripItem[] itemsOfA = host.Items.Take(4).ToArray();
+                ToolStripButton monitor = host.Button("Monitor");
                 host.Unregister("B");
                 host.Unregister("Unknown");
                 Assert.Equal("Run Open", host.Shown);
+                Assert.Equal(itemsOfA, host.Items);
+                Assert.True(monitor.IsDisposed);
                 host.Register("B");
                 Assert.Equal("Run Open | Monitor", host.Shown);
             }

@@ -405,6 +405,7 @@ namespace DeviceViewToolbarsPanel
                     {
                         button.PrepareToRelease();
                     }
+                    UpdateDeviceToolbar(removedGroupOfButtonsData);
                     removedGroupOfButtonsData.ListOfButtons.Clear();
                     removedGroupOfButtonsData.ToolbarList = null;
                     if (removedGroupOfButtonsData.ParentOfButtonsData != null)
