@@ -243,9 +243,9 @@ namespace DeviceViewToolbarsPanel
                     break;
                 // Remove the toolbar list object from the process list.
                 case _UNREGISTER_CLIENT:
-                    string comObjectId2 = ((object[])propertyValue)[0] == null ? null : ((object[])propertyValue)[0].ToString();
-                    string functionsModeletId2 = comObjectId2 + "Functions";
-                    SetPropertyValue(REMOVE_TOOLBAR, functionsModeletId2);
+                    string removedComObjectId = ((object[])propertyValue)[0] == null ? null : ((object[])propertyValue)[0].ToString();
+                    string removedFunctionsModeletId = removedComObjectId + "Functions";
+                    SetPropertyValue(REMOVE_TOOLBAR, removedFunctionsModeletId);
                     break;
                 default:
                     SetPropertyValue(propertyName, propertyValue);
