@@ -237,13 +237,13 @@ namespace DeviceViewToolbarsPanel
             {
                 // Add the toolbar list object to the process list
                 case _REGISTER_CLIENT:
-                    string comObjectId = ((object[])propertyValue)[0] == null ? null : ((object[])propertyValue)[0].ToString();
+                    string comObjectId = ((object[])propertyValue)[0]?.ToString();
                     string functionsModeletId = comObjectId + "Functions";
                     SetPropertyValue(ADD_NEW_TOOLBAR, functionsModeletId);
                     break;
                 // Remove the toolbar list object from the process list.
                 case _UNREGISTER_CLIENT:
-                    string removedComObjectId = ((object[])propertyValue)[0] == null ? null : ((object[])propertyValue)[0].ToString();
+                    string removedComObjectId = ((object[])propertyValue)[0]?.ToString();
                     string removedFunctionsModeletId = removedComObjectId + "Functions";
                     SetPropertyValue(REMOVE_TOOLBAR, removedFunctionsModeletId);
                     break;
