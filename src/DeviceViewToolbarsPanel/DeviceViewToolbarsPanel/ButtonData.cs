@@ -215,7 +215,7 @@ namespace DeviceViewToolbarsPanel
         /// <summary>
         /// Absolute binary path.
         /// </summary>
-        private string abstoluteBinPath;
+        private string absoluteBinPath;
 
         /// <summary>
         /// Delegate to execute an action in an external service.
@@ -249,14 +249,14 @@ namespace DeviceViewToolbarsPanel
         /// This function initialize the data of the two controls.
         /// </summary>
         /// <param name="linker">The datalinker interface.</param>
-        /// <param name="abstoluteBinaryPath">The absolute path in this machine.</param>
+        /// <param name="absoluteBinaryPath">The absolute path in this machine.</param>
         /// <param name="buttonParameter">The parameter where all data are defined.</param>
         /// <param name="actionsExecutor">The delegate which will be called to excute action in an external service.</param>
-        public ButtonData(Linker.ILinker linker, string abstoluteBinaryPath, IParameter buttonParameter,
+        public ButtonData(Linker.ILinker linker, string absoluteBinaryPath, IParameter buttonParameter,
                                 ExecuteActionDelegate actionsExecutor)
         {
             datalinker = linker;
-            abstoluteBinPath = abstoluteBinaryPath;
+            absoluteBinPath = absoluteBinaryPath;
             executeActionDelegate = actionsExecutor;
             buttonProperties = new ButtonProperties();
             globalButtonPath = buttonParameter.PMId + '|' + buttonParameter.Path + '|';
@@ -449,7 +449,7 @@ namespace DeviceViewToolbarsPanel
             {
                 // ------------------------------------ //
                 case ICON_PATH:
-                    buttonProperties.iconPath = Path.Combine(abstoluteBinPath, newValue.ToString());
+                    buttonProperties.iconPath = Path.Combine(absoluteBinPath, newValue.ToString());
                     break;
                 // ------------------------------------ //
                 case STATE:

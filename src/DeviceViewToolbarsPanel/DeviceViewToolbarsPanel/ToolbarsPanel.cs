@@ -78,7 +78,7 @@ namespace DeviceViewToolbarsPanel
         /// <summary>
         /// Absolute path to find button's icon.
         /// </summary>
-        private string abstoluBinPath;
+        private string absoluteBinPath;
         /// <summary>
         /// Functions manager brick instance.
         /// </summary>
@@ -111,7 +111,7 @@ namespace DeviceViewToolbarsPanel
         /// <summary>
         /// Flag to indicate if the begin drag it is on which control.
         /// </summary>
-        private bool toolStripBegingDrag = false;
+        private bool toolStripBeginDrag = false;
 
         /// <summary>
         /// Delegate used to execute an action with the functions manager brick.
@@ -303,7 +303,7 @@ namespace DeviceViewToolbarsPanel
                     break;
                 // ------------------------------------------------------------ //
                 case ABSOLUTE_BIN_PATH:
-                    abstoluBinPath = propertyValue.ToString();
+                    absoluteBinPath = propertyValue.ToString();
                     IEnumerator<FunctionsManagerBrick> enumer = kernel.ElementsProvider.GetElements<FunctionsManagerBrick>().GetEnumerator();
                     enumer.MoveNext();
                     functionsManagerBrick = enumer.Current;
@@ -377,7 +377,7 @@ namespace DeviceViewToolbarsPanel
                     }
                     foreach (IParameter buttonParameter in parametersGroup.GetParameters())
                     {
-                        ButtonData button = new ButtonData(Linker, abstoluBinPath, buttonParameter, ExecuteAction);
+                        ButtonData button = new ButtonData(Linker, absoluteBinPath, buttonParameter, ExecuteAction);
                         newGroupOfButtonsData.ListOfButtons.Add(button);
                     }
                 }
@@ -618,7 +618,7 @@ namespace DeviceViewToolbarsPanel
         private void OnToolStripBeginDrag(object sender, EventArgs e)
         {
             this.Visible = true;
-            toolStripBegingDrag = true;
+            toolStripBeginDrag = true;
 
         }
         /// <summary>
@@ -628,7 +628,7 @@ namespace DeviceViewToolbarsPanel
         /// <param name="e">event params</param>
         private void OnToolStripEndDrag(object sender, EventArgs e)
         {
-            toolStripBegingDrag = false;
+            toolStripBeginDrag = false;
             UpdateToolStripPanelVisibility();
         }
 
