@@ -281,7 +281,7 @@ namespace DeviceViewToolbarsPanel
         public override void SetPropertyValue(string propertyName, object propertyValue)
         {
             string newValue = propertyValue.ToString();
-            bool paramGrousAdded = false;
+            bool isListModified = false;
             switch (propertyName)
             {
                 // ------------------------------------------------------------ //
@@ -290,13 +290,13 @@ namespace DeviceViewToolbarsPanel
 
                     if (propertyName == ADD_NEW_TOOLBAR)
                     {
-                        paramGrousAdded = AddButtonsList(newValue);
+                        isListModified = AddButtonsList(newValue);
                     }
                     else if (propertyName == REMOVE_TOOLBAR)
                     {
-                        paramGrousAdded = RemoveButtonsList(newValue);
+                        isListModified = RemoveButtonsList(newValue);
                     }
-                    if (isDisplayed & paramGrousAdded)
+                    if (isDisplayed & isListModified)
                     {
                        UpdateDeviceToolbar(buttonsListOfDevices);
                     }
@@ -356,11 +356,11 @@ namespace DeviceViewToolbarsPanel
         /// <returns>The list has been modified correcly.</returns>
         private bool AddButtonsList(string modelID)
         {
-            bool paramGrousAdded = false;
+            bool isListModified = false;
             IGroup parametersGroup = functionsManagerBrick.parametersManager.GetElement("MDL#" + modelID + "|GRP#ToolbarList") as IGroup;
             if (parametersGroup != null)
             {
-                paramGrousAdded = true;
+                isListModified = true;
                 GroupOfButtonsData newGroupOfButtonsData = FindGroupOfButtonsData(buttonsListOfDevices,parametersGroup); ;
                 if (newGroupOfButtonsData == null)
                 {
@@ -382,7 +382,7 @@ namespace DeviceViewToolbarsPanel
                     }
                 }
             }
-            return paramGrousAdded;
+            return isListModified;
         }
 
         /// <summary>
@@ -392,14 +392,14 @@ namespace DeviceViewToolbarsPanel
         /// <returns>The list has been sucessfully modified.</returns>
         private bool RemoveButtonsList(string modelID)
         {
-            bool paramGrousAdded = false;
+            bool isListModified = false;
             IGroup parametersGroup = functionsManagerBrick.parametersManager.GetElement("MDL#" + modelID + "|GRP#ToolbarList") as IGroup;
             if (parametersGroup != null)
             {
                 GroupOfButtonsData removedGroupOfButtonsData = FindGroupOfButtonsData(buttonsListOfDevices, parametersGroup);
                 if (removedGroupOfButtonsData != null)
                 {
-                    paramGrousAdded = true;
+                    isListModified = true;
                     removedGroupOfButtonsData.IsToRemove = true;
                     foreach (ButtonData button in removedGroupOfButtonsData.ListOfButtons)
                     {
@@ -415,7 +415,7 @@ namespace DeviceViewToolbarsPanel
                     
                 }
             }
-            return paramGrousAdded;
+            return isListModified;
         }
 
         #endregion
