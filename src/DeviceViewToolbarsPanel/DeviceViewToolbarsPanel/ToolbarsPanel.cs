@@ -361,7 +361,7 @@ namespace DeviceViewToolbarsPanel
             if (parametersGroup != null)
             {
                 isListModified = true;
-                GroupOfButtonsData newGroupOfButtonsData = FindGroupOfButtonsData(buttonsListOfDevices,parametersGroup); ;
+                GroupOfButtonsData newGroupOfButtonsData = FindGroupOfButtonsData(buttonsListOfDevices,parametersGroup);
                 if (newGroupOfButtonsData == null)
                 {
                     if (toolbarsListRootGroup == null)
